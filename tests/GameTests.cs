@@ -37,7 +37,7 @@ public class GameTests
         PlayerLoop.RunFrame();
     }
 
-    /// <summary>Game, started by a tap; the player runs at a height that passes between the saws.</summary>
+    /// <summary>Game, started by a tap, with the player moved to height y (6.5 passes between the saws).</summary>
     static void StartGame(float y = 4.15f)
     {
         Load("Game");
@@ -117,7 +117,7 @@ public class GameTests
         // The opening group never has the mid flag.
         var first = Object.FindObjectsOfType<OScript>().OrderBy(g => g.transform.position.x).First().gameObject.name;
         Assert.Contains(first, new[] { 12, 31, 32, 34, 36, 38, 40, 41, 42, 44, 45 }.Select(i => "SawGroup" + i + "(Clone)"));
-        // Each platform within 3 of the last, all in 2..10, the first in 2..3.
+        // Each platform within 3 of the last, all in 2..10.
         Program.Wait(8);
         var heights = Platforms.Select(p => p.position.y).ToArray();
         Assert.All(heights.Zip(heights.Skip(1)), p => Assert.InRange(Math.Abs(p.First - p.Second), 0, 3));

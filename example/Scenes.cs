@@ -20,7 +20,7 @@ public static class Scenes
     public static void Loader()
     {
         new GameObject("Loader").AddComponent<LoadScript>();
-        new GameObject("Main Camera").AddComponent<Camera>();
+        MainCamera();
     }
 
     public static void Demo()

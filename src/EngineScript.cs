@@ -210,7 +210,10 @@ public class EngineScript : MonoBehaviour
             // End is the group's length from its origin; every prefab needs it set for the next
             // group to line up.
             SawGroupsEnd += SawGroup.GetComponent<OScript>().End;
-            Q.Enqueue(SawGroup);
+            // Q keeps the last six types placed, which the filters above leave out.
+            Q.Enqueue(LastSawType);
+            if (Q.Count > 6)
+                Q.Dequeue();
         }
 
         if (LastCX < PlayerX + BoundariesX + 10)

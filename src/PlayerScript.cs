@@ -16,6 +16,7 @@ public class PlayerScript : MonoBehaviour
   private int JumpsCount;
   private readonly float JumpMovceThreshold = 25f;
   private bool Ground = true;
+  private int Contacts;
 
   private void Start()
   {
@@ -154,6 +155,7 @@ public class PlayerScript : MonoBehaviour
 
   private void OnCollisionEnter2D(Collision2D col)
   {
+    ++this.Contacts;
     // Collisions land the player only while no jump arc is active.
     if ((double) this.JumpTime == -1.0)
       this.OnPlayerLanded();
@@ -162,8 +164,9 @@ public class PlayerScript : MonoBehaviour
 
   private void OnCollisionExit2D(Collision2D col)
   {
-    // Leaving any collider counts as airborne, which limits further jumps to one.
-    this.Ground = false;
+    // Leaving the last collider touched counts as airborne, which limits further jumps to one.
+    if (--this.Contacts == 0)
+      this.Ground = false;
     this.CollisionDetection(col.gameObject);
   }
 

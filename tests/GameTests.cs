@@ -164,6 +164,10 @@ public class GameTests
         Program.Tap(960, 540);
         Program.Wait(1.1f);
         Assert.Equal(platform.y + 0.2f, Player.position.y, 3);
+        // Running on onto an adjacent platform keeps the player on the ground.
+        Platforms[2].position = new Vector3(platform.x + 4, platform.y, 0);
+        while (Player.position.x < platform.x + 2.5f)
+            PlayerLoop.RunFrame();
         // From there, one extra jump in the air and no more.
         Assert.True(Jumped());
         Program.Wait(0.3f);

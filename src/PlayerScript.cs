@@ -49,18 +49,18 @@ public class PlayerScript : MonoBehaviour
 
   private void HandleJump()
   {
-    if ((double) Time.timeScale == 0.0)
+    if (Time.timeScale == 0f)
       return;
-    if ((double) this.JumpTime > 0.0)
+    if (this.JumpTime > 0f)
     {
       // Normalised jump progress; it exceeds 1 once the elapsed time passes JumpDurationTemp, and
       // nothing here ends the jump except a landing or collision.
       Vector3 point = this.JumpCurve.GetPoint((Time.time - this.JumpTime) / this.JumpDurationTemp);
       // Cast between this frame's curve point and last frame's position on layer mask 256 (layer 8
       // only), so a fast step cannot skip through a thin platform.
-      RaycastHit2D raycastHit2D = Physics2D.Linecast((Vector2) point, (Vector2) this.lastpos, 256);
+      RaycastHit2D raycastHit2D = Physics2D.Linecast(point, this.lastpos, 256);
       // Only a descending step lands; rising through a platform from below passes through.
-      if ((UnityEngine.Object) raycastHit2D.collider != (UnityEngine.Object) null && (double) point.y < (double) this.lastpos.y)
+      if (raycastHit2D.collider != null && point.y < this.lastpos.y)
       {
         // Snap onto the hit object's pivot plus 0.2, keeping the current x.
         this.transform.position = new Vector3(this.transform.position.x, raycastHit2D.collider.gameObject.transform.position.y + 0.2f, this.transform.position.z);
@@ -76,10 +76,10 @@ public class PlayerScript : MonoBehaviour
 
   private void Update()
   {
-    if ((double) Time.timeScale == 0.0)
+    if (Time.timeScale == 0f)
       return;
     // Leaving the vertical band 0.45 to 10.2 ends the game, which covers falls off the bottom.
-    if ((double) this.transform.position.y < 0.449999988079071 || (double) this.transform.position.y > 10.1999998092651)
+    if (this.transform.position.y < 0.45f || this.transform.position.y > 10.2f)
       this.Engine.GameOver();
     this.HandleJump();
     if (Input.touchCount > 0)
@@ -93,7 +93,7 @@ public class PlayerScript : MonoBehaviour
         }
         // A finger dragged more than 25 pixels from where it began is treated as a swipe and
         // cancels the tap.
-        if (Input.GetTouch(index).phase == TouchPhase.Moved && (double) (Input.GetTouch(index).position - this.TouchPosition).magnitude > (double) this.JumpMovceThreshold)
+        if (Input.GetTouch(index).phase == TouchPhase.Moved && (Input.GetTouch(index).position - this.TouchPosition).magnitude > this.JumpMovceThreshold)
           this.TouchDown = false;
         if (Input.GetTouch(index).phase == TouchPhase.Ended && this.TouchDown)
         {
@@ -115,8 +115,8 @@ public class PlayerScript : MonoBehaviour
     // used.
     if (!this.Ground && this.JumpsCount != 1)
       return;
-    if (this.JumpCurve != null && (UnityEngine.Object) this.JumpCurve.g != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.g != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.g);
     ++this.JumpsCount;
     this.lastpos = this.transform.position;
     // Duration is captured per jump so a speed change mid-air does not warp the current arc.
@@ -141,8 +141,8 @@ public class PlayerScript : MonoBehaviour
 
   private void OnPlayerLanded()
   {
-    if (this.JumpCurve != null && (UnityEngine.Object) this.JumpCurve.g != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.g != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.g);
     this.JumpsCount = 0;
     // -1 marks "not jumping"; HandleJump skips any value not above zero.
     this.JumpTime = -1f;
@@ -157,7 +157,7 @@ public class PlayerScript : MonoBehaviour
   {
     ++this.Contacts;
     // Collisions land the player only while no jump arc is active.
-    if ((double) this.JumpTime == -1.0)
+    if (this.JumpTime == -1f)
       this.OnPlayerLanded();
     this.CollisionDetection(col.gameObject);
   }
@@ -177,7 +177,7 @@ public class PlayerScript : MonoBehaviour
   private void CollisionDetection(GameObject gameObject)
   {
     // Only objects tagged Finish or Blade end the game, and never while paused.
-    if ((double) Time.timeScale == 0.0 || !(gameObject.tag == "Finish") && !(gameObject.tag == "Blade"))
+    if (Time.timeScale == 0f || gameObject.tag != "Finish" && gameObject.tag != "Blade")
       return;
     this.Engine.GameOver();
   }

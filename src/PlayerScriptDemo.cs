@@ -54,11 +54,11 @@ public class PlayerScriptDemo : MonoBehaviour
 
   private void HandleJump()
   {
-    if ((double) Time.timeScale == 0.0 || (double) this.JumpTime <= 0.0)
+    if (Time.timeScale == 0f || this.JumpTime <= 0f)
       return;
     Vector3 point = this.JumpCurve.GetPoint((Time.time - this.JumpTime) / this.JumpDurationTemp);
-    RaycastHit2D raycastHit2D = Physics2D.Linecast((Vector2) point, (Vector2) this.lastpos, 256);
-    if ((UnityEngine.Object) raycastHit2D.collider != (UnityEngine.Object) null && (double) point.y < (double) this.lastpos.y)
+    RaycastHit2D raycastHit2D = Physics2D.Linecast(point, this.lastpos, 256);
+    if (raycastHit2D.collider != null && point.y < this.lastpos.y)
     {
       this.transform.position = new Vector3(this.transform.position.x, raycastHit2D.collider.gameObject.transform.position.y + 0.2f, this.transform.position.z);
       this.OnPlayerLanded();
@@ -81,8 +81,8 @@ public class PlayerScriptDemo : MonoBehaviour
       return;
     // Set on the first jump so the next contact after it triggers the scene load.
     this.j = true;
-    if (this.JumpCurve != null && (UnityEngine.Object) this.JumpCurve.g != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.g != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.g);
     ++this.JumpsCount;
     this.lastpos = this.transform.position;
     this.JumpDurationTemp = this.JumpDuration;
@@ -104,8 +104,8 @@ public class PlayerScriptDemo : MonoBehaviour
 
   private void OnPlayerLanded()
   {
-    if (this.JumpCurve != null && (UnityEngine.Object) this.JumpCurve.g != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.g != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.g);
     this.JumpsCount = 0;
     this.JumpTime = -1f;
     this.Animator.SetFloat("speed", this.Speed);
@@ -116,7 +116,7 @@ public class PlayerScriptDemo : MonoBehaviour
 
   private void OnCollisionEnter2D(Collision2D col)
   {
-    if ((double) this.JumpTime == -1.0)
+    if (this.JumpTime == -1f)
       this.OnPlayerLanded();
     this.CollisionDetection(col.gameObject);
   }
@@ -134,7 +134,7 @@ public class PlayerScriptDemo : MonoBehaviour
   private void CollisionDetection(GameObject gameObject)
   {
     // Contacts before any jump, or while x is at or left of -6, are ignored.
-    if (!this.j || (double) this.transform.position.x <= -6.0)
+    if (!this.j || this.transform.position.x <= -6f)
       return;
     // Freezing time stops HandleJump and the other handlers while the scene loads.
     Time.timeScale = 0.0f;
@@ -142,7 +142,7 @@ public class PlayerScriptDemo : MonoBehaviour
     this.StartCoroutine(this.LoadYourAsyncScene());
     // Cleared so repeated Stay callbacks do not start more loads.
     this.j = false;
-    ((Behaviour) this.GetComponent<Animator>()).enabled = false;
+    this.GetComponent<Animator>().enabled = false;
   }
 
   private IEnumerator LoadYourAsyncScene()
@@ -151,6 +151,6 @@ public class PlayerScriptDemo : MonoBehaviour
     // change removes.
     this.LoadingAsyncOperation = SceneManager.LoadSceneAsync("Game");
     while (!this.LoadingAsyncOperation.isDone)
-      yield return (object) null;
+      yield return null;
   }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class BezierCurve 
 {
     public Vector3[] points;
-    public GameObject  g;
+    public GameObject gameObject;
     /// <summary>
     /// points needs at least four entries; only the first four are used as control points.
     /// </summary>
@@ -11,18 +11,18 @@ public class BezierCurve
     {
         // The new GameObject sits at the origin, so curve points pass through unchanged until it
         // is moved.
-        g = new GameObject();
+        gameObject = new GameObject();
         this.points = points;
     }
     public Vector3 GetPoint(float t)
     {
-        return g.transform.TransformPoint(GetPoint(points[0], points[1], points[2], points[3], t));
+        return gameObject.transform.TransformPoint(GetPoint(points[0], points[1], points[2], points[3], t));
     }
     public Vector3 GetVelocity(float t)
     {
         // Subtracting the position drops the translation, leaving only rotation and scale on the
         // derivative.
-        return g.transform.TransformPoint(GetFirstDerivative(points[0], points[1], points[2], points[3], t)) - g.transform.position;
+        return gameObject.transform.TransformPoint(GetFirstDerivative(points[0], points[1], points[2], points[3], t)) - gameObject.transform.position;
     }
     public Vector3 GetDirection(float t)
     {

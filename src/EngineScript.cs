@@ -132,8 +132,8 @@ public class EngineScript : MonoBehaviour
         AudioLevelUp = GameObject.Find("AudioLevelUp").GetComponent<AudioSource>();
         AudioGameOver = GameObject.Find("AudioGameOver").GetComponent<AudioSource>();
 
-        Color SandyBrown;
-        ColorUtility.TryParseHtmlString("#84A8D2", out SandyBrown);
+        Color LightBlue;
+        ColorUtility.TryParseHtmlString("#84A8D2", out LightBlue);
         Color SkyBlue;
         ColorUtility.TryParseHtmlString("#83CED1", out SkyBlue);
         Color Tan;
@@ -152,7 +152,7 @@ public class EngineScript : MonoBehaviour
         ColorUtility.TryParseHtmlString("#3D48B5", out Indigo);
         // One colour per level, cycling after ten levels. The first two are equal, so the opening
         // second shows no fade.
-        colors = new Color[] { SandyBrown, SandyBrown, Tan, Wheat, Sienna, Green, Lilac, DarkOrchid, SkyBlue ,Indigo };
+        colors = new Color[] { LightBlue, LightBlue, Tan, Wheat, Sienna, Green, Lilac, DarkOrchid, SkyBlue ,Indigo };
     }
 
     void Update()
@@ -179,23 +179,23 @@ public class EngineScript : MonoBehaviour
             // filter reduces to !s.up, and after down and mid to !s.down.
             if (LastSawType.up && LastSawType.mid)
             {
-                tempList = SawTypes.Where(s=>(!s.up || !s.mid) && !s.up && !Q.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s=>(!s.up || !s.mid) && !s.up && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
             }
             else if (LastSawType.down && LastSawType.mid)
             {
-                tempList = SawTypes.Where(s => (!s.down || !s.mid) && !s.down && !Q.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => (!s.down || !s.mid) && !s.down && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
             }
             else if (LastSawType.up)
             {
-                tempList = SawTypes.Where(s => !s.up && !Q.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.up && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
             }
             else if (LastSawType.mid)
             {
-                tempList = SawTypes.Where(s => !s.mid && !Q.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.mid && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
             }
             else if (LastSawType.down)
             {
-                tempList = SawTypes.Where(s => !s.down && !Q.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.down && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
             }
             int Count = tempList.Count();
             // Random.Range with ints excludes the upper bound, so i stays within tempList.
@@ -210,10 +210,10 @@ public class EngineScript : MonoBehaviour
             // End is the group's length from its origin; every prefab needs it set for the next
             // group to line up.
             SawGroupsEnd += SawGroup.GetComponent<OScript>().End;
-            // Q keeps the last six types placed, which the filters above leave out.
-            Q.Enqueue(LastSawType);
-            if (Q.Count > 6)
-                Q.Dequeue();
+            // RecentSawTypes keeps the last six types placed, which the filters above leave out.
+            RecentSawTypes.Enqueue(LastSawType);
+            if (RecentSawTypes.Count > 6)
+                RecentSawTypes.Dequeue();
         }
 
         if (LastCX < PlayerX + BoundariesX + 10)
@@ -416,7 +416,7 @@ public class EngineScript : MonoBehaviour
     GameObject currentC;
     float offset;
     int LevelDuration = 10;
-    Queue Q = new Queue(6);
+    Queue RecentSawTypes = new Queue(6);
     /// <summary>
     /// Seeds the first pick: the opening group never has the mid flag.
     /// </summary>

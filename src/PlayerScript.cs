@@ -14,7 +14,7 @@ public class PlayerScript : MonoBehaviour
   private EngineScript Engine;
   private Vector3 lastpos;
   private int JumpsCount;
-  private readonly float JumpMovceThreshold = 25f;
+  private readonly float JumpMoveThreshold = 25f;
   private bool Ground = true;
   private int Contacts;
 
@@ -93,7 +93,7 @@ public class PlayerScript : MonoBehaviour
         }
         // A finger dragged more than 25 pixels from where it began is treated as a swipe and
         // cancels the tap.
-        if (Input.GetTouch(index).phase == TouchPhase.Moved && (Input.GetTouch(index).position - this.TouchPosition).magnitude > this.JumpMovceThreshold)
+        if (Input.GetTouch(index).phase == TouchPhase.Moved && (Input.GetTouch(index).position - this.TouchPosition).magnitude > this.JumpMoveThreshold)
           this.TouchDown = false;
         if (Input.GetTouch(index).phase == TouchPhase.Ended && this.TouchDown)
         {
@@ -115,8 +115,8 @@ public class PlayerScript : MonoBehaviour
     // used.
     if (!this.Ground && this.JumpsCount != 1)
       return;
-    if (this.JumpCurve != null && this.JumpCurve.g != null)
-      UnityEngine.Object.Destroy(this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.gameObject != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.gameObject);
     ++this.JumpsCount;
     this.lastpos = this.transform.position;
     // Duration is captured per jump so a speed change mid-air does not warp the current arc.
@@ -141,8 +141,8 @@ public class PlayerScript : MonoBehaviour
 
   private void OnPlayerLanded()
   {
-    if (this.JumpCurve != null && this.JumpCurve.g != null)
-      UnityEngine.Object.Destroy(this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.gameObject != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.gameObject);
     this.JumpsCount = 0;
     // -1 marks "not jumping"; HandleJump skips any value not above zero.
     this.JumpTime = -1f;

@@ -17,13 +17,13 @@ public class PlayerScriptDemo : MonoBehaviour
   private EngineScript Engine;
   private Vector3 lastpos;
   private int JumpsCount;
-  private bool j;
+  private bool Jumped;
   private AsyncOperation LoadingAsyncOperation;
   /// <summary>
   /// Smaller than the main game's 25 pixels; this class reads no touches itself, so Jump must be
   /// called from elsewhere.
   /// </summary>
-  private readonly float JumpMovceThreshold = 5f;
+  private readonly float JumpMoveThreshold = 5f;
   private bool Ground = true;
 
   private void Start()
@@ -80,9 +80,9 @@ public class PlayerScriptDemo : MonoBehaviour
     if (!this.Ground && this.JumpsCount != 1)
       return;
     // Set on the first jump so the next contact after it triggers the scene load.
-    this.j = true;
-    if (this.JumpCurve != null && this.JumpCurve.g != null)
-      UnityEngine.Object.Destroy(this.JumpCurve.g);
+    this.Jumped = true;
+    if (this.JumpCurve != null && this.JumpCurve.gameObject != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.gameObject);
     ++this.JumpsCount;
     this.lastpos = this.transform.position;
     this.JumpDurationTemp = this.JumpDuration;
@@ -104,8 +104,8 @@ public class PlayerScriptDemo : MonoBehaviour
 
   private void OnPlayerLanded()
   {
-    if (this.JumpCurve != null && this.JumpCurve.g != null)
-      UnityEngine.Object.Destroy(this.JumpCurve.g);
+    if (this.JumpCurve != null && this.JumpCurve.gameObject != null)
+      UnityEngine.Object.Destroy(this.JumpCurve.gameObject);
     this.JumpsCount = 0;
     this.JumpTime = -1f;
     this.Animator.SetFloat("speed", this.Speed);
@@ -134,14 +134,14 @@ public class PlayerScriptDemo : MonoBehaviour
   private void CollisionDetection(GameObject gameObject)
   {
     // Contacts before any jump, or while x is at or left of -6, are ignored.
-    if (!this.j || this.transform.position.x <= -6f)
+    if (!this.Jumped || this.transform.position.x <= -6f)
       return;
     // Freezing time stops HandleJump and the other handlers while the scene loads.
     Time.timeScale = 0.0f;
     Thread.Sleep(3);
     this.StartCoroutine(this.LoadYourAsyncScene());
     // Cleared so repeated Stay callbacks do not start more loads.
-    this.j = false;
+    this.Jumped = false;
     this.GetComponent<Animator>().enabled = false;
   }
 

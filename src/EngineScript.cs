@@ -53,10 +53,9 @@ public class EngineScript : MonoBehaviour
             yield return new WaitForSeconds(0.25f);
         }
 
-        ShowAdPlacementContent ad = null;
         // The as cast gives null when the placement holds another kind of content, and then
         // nothing is shown.
-        ad = Monetization.GetPlacementContent(placementId) as ShowAdPlacementContent;
+        ShowAdPlacementContent ad = Monetization.GetPlacementContent(placementId) as ShowAdPlacementContent;
 
         if (ad != null)
         {
@@ -179,27 +178,26 @@ public class EngineScript : MonoBehaviour
             // filter reduces to !s.up, and after down and mid to !s.down.
             if (LastSawType.up && LastSawType.mid)
             {
-                tempList = SawTypes.Where(s=>(!s.up || !s.mid) && !s.up && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s=>(!s.up || !s.mid) && !s.up && !RecentSawTypes.Contains(s)).ToList();
             }
             else if (LastSawType.down && LastSawType.mid)
             {
-                tempList = SawTypes.Where(s => (!s.down || !s.mid) && !s.down && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => (!s.down || !s.mid) && !s.down && !RecentSawTypes.Contains(s)).ToList();
             }
             else if (LastSawType.up)
             {
-                tempList = SawTypes.Where(s => !s.up && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.up && !RecentSawTypes.Contains(s)).ToList();
             }
             else if (LastSawType.mid)
             {
-                tempList = SawTypes.Where(s => !s.mid && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.mid && !RecentSawTypes.Contains(s)).ToList();
             }
             else if (LastSawType.down)
             {
-                tempList = SawTypes.Where(s => !s.down && !RecentSawTypes.ToArray().ToList().Contains(s)).ToList();
+                tempList = SawTypes.Where(s => !s.down && !RecentSawTypes.Contains(s)).ToList();
             }
-            int Count = tempList.Count();
             // Random.Range with ints excludes the upper bound, so i stays within tempList.
-            int i = Random.Range(0, Count);
+            int i = Random.Range(0, tempList.Count);
             LastSawType = tempList[i];
             GameObject SawGroup = SawGroups[tempList[i].Index];
             Instantiate(
@@ -252,9 +250,8 @@ public class EngineScript : MonoBehaviour
             if (Input.GetTouch(0).phase == TouchPhase.Began)
             {
                 var pos = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
-                Vector2 touchPos = new Vector2(pos.x, pos.y);
                 // If several platforms overlap the touch, the last one in the array is taken.
-                Collider2D[] colliders = Physics2D.OverlapPointAll(touchPos);
+                Collider2D[] colliders = Physics2D.OverlapPointAll(pos);
                 foreach (Collider2D c in colliders)
                 {
                     if (c.gameObject.tag == "C")
@@ -262,7 +259,7 @@ public class EngineScript : MonoBehaviour
                         currentC = c.gameObject;
                         // Keeps the vertical gap between finger and platform so the platform does
                         // not jump to the finger.
-                        offset = currentC.transform.position.y - Camera.main.ScreenToWorldPoint(new Vector2(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y)).y;
+                        offset = currentC.transform.position.y - pos.y;
                     }
                 }
             }

@@ -195,7 +195,7 @@ public class PlayFabScript : MonoBehaviour
             PositionList = PositionList + "." + "\n";
             ScoreList = ScoreList + "." + "\n";
             PositionList = PositionList + "." + "\n";
-            ScoreList = ScoreList + "." + "\n";;
+            ScoreList = ScoreList + "." + "\n";
         }
 
         // When both results are present and the player is not in the top list, neighbouring ranks

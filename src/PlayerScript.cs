@@ -79,7 +79,7 @@ public class PlayerScript : MonoBehaviour
     if (Time.timeScale == 0f)
       return;
     // Leaving the vertical band 0.45 to 10.2 ends the game, which covers falls off the bottom.
-    if (this.transform.position.y < 0.45f || this.transform.position.y > 10.2f)
+    if (this.transform.position.y < 0.45f || this.transform.position.y >= 10.2f)
       this.Engine.GameOver();
     this.HandleJump();
     if (Input.touchCount > 0)
